@@ -19,7 +19,7 @@ public class UIGDPR : MonoBehaviour
 
     public void PrivacyPolicy()
     {
-        ElmeMex.CompanyInfo.CompanyInfoManager.Instance.DisplayPrivacyPolicy();
+        Mit_McServices.CompanyInfo.CompanyInfoManager.Instance.DisplayPrivacyPolicy();
         SkaterGoliath.Instance.SendPrivacyPolicyConsent("click", "privacy_policy", context);
     }
 

@@ -152,6 +152,6 @@ public class UIMainMenu : MonoBehaviour
 
     public void ButtonMoreGamesTest()
     {
-        ElmeMex.CompanyInfo.CompanyInfoManager.Instance.DisplayMoreGamesPage ();
+        Mit_McServices.CompanyInfo.CompanyInfoManager.Instance.DisplayMoreGamesPage ();
     }
 }
