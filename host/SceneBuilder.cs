@@ -170,7 +170,9 @@ public static class SceneBuilder
         {
             string n = c.prefab_name;
             Resources.Register(p + n, () => Prefab(n, go => {
-                Add(go, typeof(GameCharacter), typeof(Animator), typeof(CapsuleCollider), typeof(Rigidbody));
+                Add(go, typeof(GameCharacter), typeof(Animator), typeof(CapsuleCollider), typeof(Rigidbody), typeof(SkinnedMeshRenderer));
+                // The rider's body, whose material takes the rim light.
+                go.GetComponent<SkinnedMeshRenderer>().sharedMaterial = new Material { name = n };
                 go.GetComponent<Animator>().runtimeAnimatorController = Controller(n + "Controller", "Idle");
                 GameCharacter character = go.GetComponent<GameCharacter>();
                 GameObject boardMesh = AsGameObject(Field(character, "board")) ?? Child(go, "board");
