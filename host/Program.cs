@@ -19,6 +19,8 @@ public static class Program
     {
         PlayerPrefs.path = Path.GetFullPath(Environment.GetEnvironmentVariable("GAME_PREFS") ?? "player.prefs");
         SceneBuilder.Build();
+        // The player's first frame: GameState.Start opens the main menu before the first tap.
+        Engine.Frame();
 
         string line;
         while (!Application.quitRequested && (line = Console.ReadLine()) != null)
