@@ -33,6 +33,7 @@ public static class Program
                 Console.WriteLine("error: " + (e is HostError ? "" : e.GetType().Name + ": ") + e.Message.Replace("\n", " "));
             }
         }
+        Engine.Quit();
     }
 
     static void Run(List<string> a)

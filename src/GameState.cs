@@ -171,6 +171,14 @@ public class GameState : MonoBehaviour
 		interstitialsPlacement.Tick();
 	}
 
+	/// <summary>
+	/// Choices that save nothing themselves (selections, trick toggles) are kept when the player leaves.
+	/// </summary>
+	void OnApplicationQuit()
+	{
+		SaveBase();
+	}
+
 	void LoadBase()
 	{
 		coinsCount = EncryptedPlayerPrefs.GetInt("coinsCount", 0);

@@ -405,6 +405,13 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        // The player quitting: OnApplicationQuit to every active behaviour.
+        public static void Quit()
+        {
+            foreach (Behaviour b in behaviours.ToArray())
+                if (!b.destroyed && b.isOn) Message(b, "OnApplicationQuit");
+        }
+
         public static void SetMouse(float x, float y) { Input.mousePosition = new Vector3(x, y, 0f); }
         public static void SetMouseButton(int button, bool held) { Input.SetButton(button, held); }
         public static void PressKey(KeyCode key) { Input.PressKey(key); }
