@@ -27,7 +27,6 @@ public class UIDialogue : MonoBehaviour
 
 	public void Close()
 	{
-		dialogue.SetActive(false);
 		gameObject.SetActive(false);
 	}
 }
