@@ -11,6 +11,8 @@ public class UIPinata : MonoBehaviour
 
     void OnEnable()
     {
+        GameState.Instance.pinataCount++;
+
         // The first spawn, or a count of 0, comes back after 3 minutes, later ones after 60.
         int minNextSpawn = GameState.Instance.pinataCount <= 1 ? 3 : 60;
 
