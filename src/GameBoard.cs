@@ -134,6 +134,7 @@ public class GameBoard : MonoBehaviour
 		}
 
 		GameState.Instance.coinsCount += pickups + Mathf.FloorToInt(score / 300f);
+		GameState.Instance.gameUI.UICurrency.GetComponent<UICurrency>().Refresh();
 
 		GameState.Instance.SaveBase();
 	}
