@@ -128,6 +128,7 @@ public static class SceneBuilder
         over.buttons = new[] { "buttonPlay", "buttonMainMenu", "buttonSpinNow", "buttonTrainNow", "buttonViewVideo", "performanceBoostButton" }
             .Select(n => (GameObject)Field(over, n) ?? Child(over.gameObject, n)).ToArray();
         over.vendingTutorial = new[] { Child(over.gameObject, "vendingTutorialOverlay"), Child(over.gameObject, "vendingTutorialArrow") };
+        ((GameObject)Field(over, "vendingTutorialText")).SetActive(false);
 
         // The banner text GameUI fills sits in UINotification's sliding panel.
         GameObject banner = (GameObject)Field(screens["UINotification"].GetComponent<UINotification>(), "notification");
