@@ -52,8 +52,6 @@ public static class SceneBuilder
     {
         Engine.Reset();
         screens.Clear(); singletons.Clear(); wired.Clear();
-        // A fresh scene is a fresh start of the player: TapjoyUnityInit installs its scene hooks again.
-        typeof(TapjoyUnity.Internal.TapjoyUnityInit).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, false);
         catalogue = new Data();
 
         RegisterAssets();
