@@ -37,7 +37,7 @@ public static class SceneBuilder
         { "UIVideoAd.connectingFill", "UIConnecting" }, { "UIVideoAd.rewardedAdValueText", "UIPostAd" },
         { "UIVideoAd.postAdValueText", "UIPostAd" }, { "UIVideoAd.infoText", "UIPostAd" },
         { "UIVideoAd.rewardedDoubleAdValueText", "UIDoubleUpPostAd" }, { "UIVideoAd.infoDoubleText", "UIDoubleUpPostAd" },
-        { "UISaveMe.gemsCountText", "saveMeGems" } };
+        { "UISaveMe.gemsCountText", "saveMeGems" }, { "UISettings.targetedAdsToggle", "targetedAdsGroup" } };
 
     static readonly Dictionary<string, GameObject> screens = new Dictionary<string, GameObject>();
     static readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
@@ -52,8 +52,6 @@ public static class SceneBuilder
     {
         Engine.Reset();
         screens.Clear(); singletons.Clear(); wired.Clear();
-        // A fresh scene is a fresh start of the player: TapjoyUnityInit installs its scene hooks again.
-        typeof(TapjoyUnity.Internal.TapjoyUnityInit).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, false);
         catalogue = new Data();
 
         RegisterAssets();
