@@ -416,6 +416,7 @@ public class GameState : MonoBehaviour
 
 			gameUI.UICurrency.GetComponent<UICurrency>().Refresh();
 			gameUI.UIMap.GetComponent<UIMap>().UpdateItemsInfo();
+			gameUI.UICharacter.GetComponent<UICharacter>().UpdateItemsInfo();
 			gameUI.UICharacter.GetComponent<UICharacter>().UpdateItems(true);
 
 			purchaseDialogue.Show("Purchase complete", "Thank you! Your purchase is ready.", true);
