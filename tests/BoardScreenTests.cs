@@ -1,0 +1,158 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A finger on the 1080x1920 screen, one frame a step as the host's mouse command runs it.
+/// </summary>
+static class Finger
+{
+    /// <summary>
+    /// Presses at x0, slides to x1 and, unless flung, rests there a frame so nothing coasts; then lifts
+    /// and lets the carousel settle.
+    /// </summary>
+    public static void Drag(float x0, float x1, float y, bool fling = false)
+    {
+        Engine.SetMouse(x0, y);
+        Engine.SetMouseButton(0, true);
+        Engine.Frame();
+        Engine.SetMouse((x0 + x1) / 2, y);
+        Engine.Frame();
+        Engine.SetMouse(x1, y);
+        Engine.Frame();
+        if (!fling) Engine.Frame();
+        Engine.SetMouseButton(0, false);
+        for (int i = 0; i < 90; i++) Engine.Frame();
+    }
+
+    public static void Tap(float x, float y)
+    {
+        Engine.SetMouse(x, y);
+        Engine.SetMouseButton(0, true);
+        Engine.Frame();
+        Engine.SetMouseButton(0, false);
+        Engine.Frame();
+    }
+}
+
+public class BoardScreenTests : GameTest
+{
+    UIBoard OpenBoards()
+    {
+        game.gameUI.ChangeState(gameState.Board);
+        Frames(2);
+        return Get<UIBoard>();
+    }
+
+    ShopButton Button(UIBoard ui, int index)
+    {
+        return ui.itemsSlotsHolder.GetChild(index).GetComponent<ShopButton>();
+    }
+
+    [Fact]
+    public void SwipingToAnOwnedBoardAndTappingItPutsTheRiderOnIt()
+    {
+        game.data.GetBoard(1).unlocked = true;
+        UIBoard ui = OpenBoards();
+        Assert.Equal(game.data.boards.Count, ui.itemsSlotsHolder.childCount);
+        Assert.Equal("Board02(Clone)", Button(ui, 1).itemModelHolder.transform.GetChild(0).name);
+        Assert.Equal("2/24", ui.countText.text);
+
+        Finger.Drag(540, 270, 1200);
+        Assert.Equal("Tuxedo", ui.itemNameText.text);
+        Assert.True(ui.selectButton.gameObject.activeSelf);
+        Finger.Tap(540, 1200);
+
+        Assert.Equal(1, game.data.selectedBoardId);
+        Assert.Equal("Board02", game.board.rider.GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh.name);
+        Assert.True(ui.selectedButton.gameObject.activeSelf);
+        Assert.True(Button(ui, 1).checkEnabledImage.enabled);
+        Assert.True(Button(ui, 0).checkDisabledImage.enabled);
+    }
+
+    [Fact]
+    public void AFlingCoastsOnAndTapsOnALockedBoardOrOutsideTheBandSelectNothing()
+    {
+        game.data.GetBoard(1).unlocked = true;
+        UIBoard ui = OpenBoards();
+        Finger.Drag(540, 270, 1200, fling: true);
+        Assert.NotEqual("Tuxedo", ui.itemNameText.text);
+        Assert.True(ui.vendingButton.activeSelf);
+        Finger.Tap(540, 1200);
+
+        ui.ViewBoard(1);
+        Finger.Drag(540, 270, 300);
+        Finger.Tap(540, 300);
+        Assert.Equal("Tuxedo", ui.itemNameText.text);
+        Assert.Equal(0, game.data.selectedBoardId);
+    }
+
+    [Fact]
+    public void StartUpgradeSpendsADuplicateBeforeCoinsAndIsSaved()
+    {
+        Data.Board board = game.data.GetBoard(0);
+        board.duplicates = 1;
+        game.coinsCount = 100;
+        UIBoard ui = OpenBoards();
+
+        ui.StartUpgrade(0);
+        Assert.Equal(0, board.duplicates);
+        Assert.Equal(100, (int)game.coinsCount);
+        Assert.True(board.trainingOn);
+        Assert.InRange((board.trainingTime - DateTime.UtcNow).TotalSeconds, 18, 20);
+        Frames(1);
+        Assert.StartsWith("Training!\n0m 1", ui.heightTrainingText.text);
+
+        board.trainingOn = false;
+        ui.StartUpgrade(1);
+        Assert.Equal(0, (int)game.coinsCount);
+        Assert.Equal("0", Get<UICurrency>().coinsText.text);
+        ui.StartUpgrade(0);
+        Assert.Equal("Not enough coins", Get<UIPurchase>().headerText.text);
+
+        StartGame();
+        board = game.data.GetBoard(0);
+        Assert.True(board.trainingOn);
+        Assert.Equal(1, board.trainedSkill);
+        Assert.Equal(0, (int)game.coinsCount);
+    }
+
+    [Theory]
+    [InlineData(3, 5, 2, 4, "Height upgrade of STANDARD board is now complete!")]
+    [InlineData(1, 0, 0, 2, "Height upgrade of STANDARD board is now complete!")]
+    [InlineData(3, 2, 2, 3, null)]
+    [InlineData(0, 5, 5, 0, null)]
+    public void FinishUpgradeTakesGemsOrAnAdByLevel(int level, int gems, int gemsLeft, int levelAfter, string notification)
+    {
+        Data.Board board = game.data.GetBoard(0);
+        board.height = level;
+        game.goldCount = gems;
+        game.coinsCount = 1000;
+        UIBoard ui = OpenBoards();
+        ui.StartUpgrade(0);
+
+        ui.FinishUpgrade();
+        Frames(2);
+
+        Assert.Equal(gemsLeft, (int)game.goldCount);
+        Assert.Equal(levelAfter, board.height);
+        Assert.Equal(levelAfter == level, board.trainingOn);
+        if (notification != null) Assert.Equal(notification, game.gameUI.notificationText.text);
+        if (level == 1) Assert.Equal(adType.BoardTraining, game.currentAdType);
+        if (levelAfter == 3) Assert.Equal("Not enough gems", Get<UIPurchase>().headerText.text);
+        StartGame();
+        Assert.Equal(levelAfter, game.data.GetBoard(0).height);
+    }
+
+    [Fact]
+    public void ViewBoardJumpsToABoardAndKeepsTheViewForAnUnknownId()
+    {
+        UIBoard ui = OpenBoards();
+        ui.ViewBoard(24);
+        Frames(1);
+        Assert.Equal("Hotdog", ui.itemNameText.text);
+        ui.ViewBoard(11);
+        Frames(30);
+        Assert.Equal("Hotdog", ui.itemNameText.text);
+    }
+}
