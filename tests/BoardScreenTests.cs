@@ -3,50 +3,70 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A finger on the 1080x1920 screen, one frame a step as the host's mouse command runs it.
+/// The player: opens a screen, and moves a finger on the 1080x1920 screen one frame a step as the host's
+/// mouse command runs it.
 /// </summary>
-static class Finger
+static class Player
 {
+    public static T Open<T>(gameState state) where T : Component
+    {
+        GameState.Instance.gameUI.ChangeState(state);
+        Engine.Frame();
+        Engine.Frame();
+        return SceneBuilder.Find(typeof(T).Name).GetComponent<T>();
+    }
+
+    /// <summary>
+    /// The carousel button at that index.
+    /// </summary>
+    public static ShopButton Item(Transform holder, int index)
+    {
+        return holder.GetChild(index).GetComponent<ShopButton>();
+    }
+
+    public static void Press(float x, float y)
+    {
+        Move(x, y, 0);
+        Engine.SetMouseButton(0, true);
+        Engine.Frame();
+    }
+
+    public static void Move(float x, float y, int frames = 1)
+    {
+        Engine.SetMouse(x, y);
+        for (int i = 0; i < frames; i++) Engine.Frame();
+    }
+
+    public static void Lift(int frames)
+    {
+        Engine.SetMouseButton(0, false);
+        for (int i = 0; i < frames; i++) Engine.Frame();
+    }
+
     /// <summary>
     /// Presses at x0, slides to x1 and, unless flung, rests there a frame so nothing coasts; then lifts
     /// and lets the carousel settle.
     /// </summary>
     public static void Drag(float x0, float x1, float y, bool fling = false)
     {
-        Engine.SetMouse(x0, y);
-        Engine.SetMouseButton(0, true);
-        Engine.Frame();
-        Engine.SetMouse((x0 + x1) / 2, y);
-        Engine.Frame();
-        Engine.SetMouse(x1, y);
-        Engine.Frame();
-        if (!fling) Engine.Frame();
-        Engine.SetMouseButton(0, false);
-        for (int i = 0; i < 90; i++) Engine.Frame();
+        Press(x0, y);
+        Move((x0 + x1) / 2, y);
+        Move(x1, y, fling ? 1 : 2);
+        Lift(90);
     }
 
     public static void Tap(float x, float y)
     {
-        Engine.SetMouse(x, y);
-        Engine.SetMouseButton(0, true);
-        Engine.Frame();
-        Engine.SetMouseButton(0, false);
-        Engine.Frame();
+        Press(x, y);
+        Lift(1);
     }
 }
 
 public class BoardScreenTests : GameTest
 {
-    UIBoard OpenBoards()
+    static UIBoard OpenBoards()
     {
-        game.gameUI.ChangeState(gameState.Board);
-        Frames(2);
-        return Get<UIBoard>();
-    }
-
-    ShopButton Button(UIBoard ui, int index)
-    {
-        return ui.itemsSlotsHolder.GetChild(index).GetComponent<ShopButton>();
+        return Player.Open<UIBoard>(gameState.Board);
     }
 
     [Fact]
@@ -55,19 +75,19 @@ public class BoardScreenTests : GameTest
         game.data.GetBoard(1).unlocked = true;
         UIBoard ui = OpenBoards();
         Assert.Equal(game.data.boards.Count, ui.itemsSlotsHolder.childCount);
-        Assert.Equal("Board02(Clone)", Button(ui, 1).itemModelHolder.transform.GetChild(0).name);
+        Assert.Equal("Board02(Clone)", Player.Item(ui.itemsSlotsHolder, 1).itemModelHolder.transform.GetChild(0).name);
         Assert.Equal("2/24", ui.countText.text);
 
-        Finger.Drag(540, 270, 1200);
+        Player.Drag(540, 270, 1200);
         Assert.Equal("Tuxedo", ui.itemNameText.text);
         Assert.True(ui.selectButton.gameObject.activeSelf);
-        Finger.Tap(540, 1200);
+        Player.Tap(540, 1200);
 
         Assert.Equal(1, game.data.selectedBoardId);
         Assert.Equal("Board02", game.board.rider.GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh.name);
         Assert.True(ui.selectedButton.gameObject.activeSelf);
-        Assert.True(Button(ui, 1).checkEnabledImage.enabled);
-        Assert.True(Button(ui, 0).checkDisabledImage.enabled);
+        Assert.True(Player.Item(ui.itemsSlotsHolder, 1).checkEnabledImage.enabled);
+        Assert.True(Player.Item(ui.itemsSlotsHolder, 0).checkDisabledImage.enabled);
     }
 
     [Fact]
@@ -75,14 +95,14 @@ public class BoardScreenTests : GameTest
     {
         game.data.GetBoard(1).unlocked = true;
         UIBoard ui = OpenBoards();
-        Finger.Drag(540, 270, 1200, fling: true);
+        Player.Drag(540, 270, 1200, fling: true);
         Assert.NotEqual("Tuxedo", ui.itemNameText.text);
         Assert.True(ui.vendingButton.activeSelf);
-        Finger.Tap(540, 1200);
+        Player.Tap(540, 1200);
 
         ui.ViewBoard(1);
-        Finger.Drag(540, 270, 300);
-        Finger.Tap(540, 300);
+        Player.Drag(540, 270, 300);
+        Player.Tap(540, 300);
         Assert.Equal("Tuxedo", ui.itemNameText.text);
         Assert.Equal(0, game.data.selectedBoardId);
     }

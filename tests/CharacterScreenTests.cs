@@ -4,11 +4,9 @@ using Xunit;
 
 public class CharacterScreenTests : GameTest
 {
-    UICharacter OpenCharacters()
+    static UICharacter OpenCharacters()
     {
-        game.gameUI.ChangeState(gameState.Character);
-        Frames(2);
-        return Get<UICharacter>();
+        return Player.Open<UICharacter>(gameState.Character);
     }
 
     [Fact]
@@ -20,15 +18,15 @@ public class CharacterScreenTests : GameTest
         Assert.Equal(game.data.characters.Count, ui.itemsSlotsHolder.childCount);
         Assert.Equal("2/5", ui.countText.text);
 
-        Finger.Drag(540, 240, 1200);
+        Player.Drag(540, 240, 1200);
         Assert.Equal("Will", ui.itemNameText.text);
-        Finger.Tap(540, 1200);
+        Player.Tap(540, 1200);
 
         Assert.Equal(1, game.data.selectedCharacterId);
         Assert.Equal("CharM02(Clone)", game.board.rider.name);
         Assert.Equal("Board04", game.board.rider.GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh.name);
         Assert.True(ui.selectedButton.gameObject.activeSelf);
-        ShopButton will = ui.itemsSlotsHolder.GetChild(1).GetComponent<ShopButton>();
+        ShopButton will = Player.Item(ui.itemsSlotsHolder, 1);
         Assert.True(will.checkEnabledImage.enabled);
         Assert.Equal("Board04", will.itemModelHolder.transform.GetChild(0).GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh.name);
     }
@@ -110,7 +108,7 @@ public class CharacterScreenTests : GameTest
     {
         AN_Billing.SetTestPurchaseAnswer(paid);
         UICharacter ui = OpenCharacters();
-        Finger.Drag(540, 240, 1200);
+        Player.Drag(540, 240, 1200);
         Assert.True(ui.buyButton.activeSelf);
         Assert.Equal("$1.99", ui.priceText.text);
 
