@@ -37,7 +37,7 @@ public static class SceneBuilder
         { "UIVideoAd.connectingFill", "UIConnecting" }, { "UIVideoAd.rewardedAdValueText", "UIPostAd" },
         { "UIVideoAd.postAdValueText", "UIPostAd" }, { "UIVideoAd.infoText", "UIPostAd" },
         { "UIVideoAd.rewardedDoubleAdValueText", "UIDoubleUpPostAd" }, { "UIVideoAd.infoDoubleText", "UIDoubleUpPostAd" },
-        { "UISaveMe.gemsCountText", "saveMeGems" } };
+        { "UISaveMe.gemsCountText", "saveMeGems" }, { "UITrick.activateTrickToggle", "toggleButton" } };
 
     static readonly Dictionary<string, GameObject> screens = new Dictionary<string, GameObject>();
     static readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
