@@ -131,7 +131,7 @@ public static class SceneBuilder
 
         // The banner text GameUI fills sits in UINotification's sliding panel.
         GameObject banner = (GameObject)Field(screens["UINotification"].GetComponent<UINotification>(), "notification");
-        typeof(GameUI).GetField("notificationText")?.SetValue(singletons[typeof(GameUI)], Child(banner, "notificationText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+        ((GameUI)singletons[typeof(GameUI)]).notificationText = Child(banner, "notificationText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 
         // The rating dialogue pops in its main screen (UIRateUs.Init points it there again).
         UIRateUs rate = screens["UIRateUs"].GetComponent<UIRateUs>();
