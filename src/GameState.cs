@@ -169,6 +169,44 @@ public class GameState : MonoBehaviour
 
 		rewardedPlacement.Tick();
 		interstitialsPlacement.Tick();
+
+		FinishDueTrainings();
+	}
+
+	/// <summary>
+	/// A training ends at its UTC time, also one that ran out while the game was closed: the skill rises
+	/// and the player is told, as when it is finished early with gems or an ad.
+	/// </summary>
+	void FinishDueTrainings()
+	{
+		foreach(Data.Board boardData in data.boards)
+		{
+			if(boardData.trainingOn && boardData.trainingTime <= DateTime.UtcNow)
+			{
+				if(boardData.trainedSkill == 0) boardData.height++; else boardData.acceleration++;
+				boardData.upgrades++;
+				boardData.trainingOn = false;
+				TrainingFinished((boardData.trainedSkill == 0 ? "Height" : "Acceleration") + " upgrade of " + boardData.name.ToUpper() + " board is now complete!");
+			}
+		}
+
+		foreach(Data.Character character in data.characters)
+		{
+			if(character.trainingOn && character.trainingTime <= DateTime.UtcNow)
+			{
+				if(character.trainedSkill == 0) character.technique++; else character.coincentration++;
+				character.upgrades++;
+				character.trainingOn = false;
+				TrainingFinished((character.trainedSkill == 0 ? "Style" : "Earnings") + " training of " + character.name.ToUpper() + " is now complete!");
+			}
+		}
+	}
+
+	void TrainingFinished(string _notification)
+	{
+		SaveBase();
+		CheckAchievements();
+		gameUI.ShowTrainingFinishedNotification(_notification);
 	}
 
 	/// <summary>

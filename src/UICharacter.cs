@@ -486,8 +486,7 @@ public class UICharacter : MonoBehaviour
 			buttonStartCoincentration.SetActive(false);
 			
 			TimeSpan timeLeft = character.trainingTime - DateTime.UtcNow;
-			// Once the timer has run out nothing here changes; the training stays on until it is
-			// finished by gems or an ad.
+			// Once the timer has run out nothing here changes; GameState ends the training.
 			if (timeLeft.TotalSeconds > 0)
 			{
 				string timeString = string.Empty;

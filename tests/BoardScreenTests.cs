@@ -165,6 +165,31 @@ public class BoardScreenTests : GameTest
     }
 
     [Fact]
+    public void ATrainingEndsAtItsTimeAlsoOneThatRanOutWhileTheGameWasClosed()
+    {
+        Data.Board board = game.data.GetBoard(0);
+        int height = board.height;
+        game.coinsCount = 1000;
+        UIBoard ui = OpenBoards();
+        ui.StartUpgrade(0);
+        board.trainingTime = DateTime.UtcNow;
+        Frames(1);
+        Assert.Equal(height + 1, board.height);
+        Assert.False(board.trainingOn);
+        Assert.Equal("Height upgrade of STANDARD board is now complete!", game.gameUI.notificationText.text);
+
+        Data.Character character = game.data.GetCharacter(0);
+        character.trainingOn = true;
+        character.trainedSkill = 1;
+        character.trainingTime = DateTime.UtcNow.AddSeconds(-1);
+        game.SaveBase();
+        StartGame();
+        Assert.Equal(1, game.data.GetCharacter(0).coincentration);
+        Assert.Equal("Earnings training of ACE is now complete!", game.gameUI.notificationText.text);
+        Assert.Equal(height + 1, game.data.GetBoard(0).height);
+    }
+
+    [Fact]
     public void ViewBoardJumpsToABoardAndKeepsTheViewForAnUnknownId()
     {
         UIBoard ui = OpenBoards();
