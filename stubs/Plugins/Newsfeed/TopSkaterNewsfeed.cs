@@ -1,4 +1,4 @@
-// Stand-in for the TopSkater newsfeed SDK: messages come from newsfeed_messages.json beside it, read state is kept in PlayerPrefs.
+// Stand-in for the newsfeed SDK: messages come from newsfeed_messages.json beside it, read state is kept in PlayerPrefs.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the TopSkater rate-us SDK: the rating pop-up is written to the log.
+// Stand-in for the rate-us pop-up SDK: the rating pop-up is written to the log.
 using UnityEngine;
 
 public class TopSkaterRate
