@@ -75,16 +75,13 @@ namespace UnityEngine
             return go;
         }
 
-        // Destroyed at the end of the frame (after t seconds of scaled time).
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t)
+        // Destroyed at the end of the frame.
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
-            Engine.pendingDestroy.Add((obj, Time.timeD + t));
+            Engine.pendingDestroy.Add(obj);
         }
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
-        public static void DontDestroyOnLoad(Object target) { }
     }
 
     public class GameObject : Object
@@ -331,7 +328,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<(Object obj, double due)> pendingDestroy = new List<(Object, double)>();
+        internal static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<(Type, string, bool), MethodInfo> messageCache = new Dictionary<(Type, string, bool), MethodInfo>();
 
         public static IReadOnlyList<GameObject> RootObjects { get { return roots.Where(g => !g.destroyed).ToList(); } }
@@ -392,15 +389,8 @@ namespace UnityEngine
             foreach (Behaviour b in behaviours.ToArray())
                 if (!b.destroyed && b.isOn) b.EngineAdvance(Time.deltaTime);
 
-            foreach (Behaviour b in behaviours.ToArray())
-            {
-                if (b.destroyed || !b.isOn || !b.started || !(b is MonoBehaviour)) continue;
-                MethodInfo m = FindMessage(b.GetType(), "LateUpdate", false);
-                if (m != null) Call(b, m, null);
-            }
-
-            foreach (var d in pendingDestroy.ToArray())
-                if (d.due <= Time.timeD + 1e-6) { pendingDestroy.Remove(d); DestroyNow(d.obj); }
+            foreach (Object obj in pendingDestroy.ToArray()) DestroyNow(obj);
+            pendingDestroy.Clear();
 
             Input.EndFrame();
         }
