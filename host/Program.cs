@@ -45,7 +45,7 @@ public static class Program
             case "call":
                 {
                     Need(a, 2, "call [Object/]Component.Method args…");
-                    (Component c, string member) = Target(a[1]);
+                    (object c, string member) = Target(a[1]);
                     var args = a.Skip(2).ToArray();
                     var methods = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
                         .Where(m => m.Name == member && m.GetParameters().Length == args.Length).ToList();
@@ -64,7 +64,7 @@ public static class Program
             case "set":
                 {
                     Need(a, 3, "set [Object/]Component.field value");
-                    (Component c, string member) = Target(a[1]);
+                    (object c, string member) = Target(a[1]);
                     const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
                     if (c.GetType().GetField(member, flags) is FieldInfo f) f.SetValue(f.IsStatic ? null : c, Convert(a[2], f.FieldType));
                     else if (c.GetType().GetProperty(member, flags) is PropertyInfo p && p.CanWrite) p.SetValue(c, Convert(a[2], p.PropertyType));
@@ -122,21 +122,31 @@ public static class Program
         if (a.Count < count) throw new HostError("usage: " + usage);
     }
 
-    // "[Object/]Component.Member" -> the component and the member name.
-    static (Component, string) Target(string spec)
+    // "[Object/]Component.Member" -> the component and the member name; fields may stand between them,
+    // e.g. GameState.rewardedPlacement.Ready, and the last member then belongs to the innermost field.
+    static (object, string) Target(string spec)
     {
-        int dot = spec.LastIndexOf('.');
-        if (dot <= 0) throw new HostError("expected [Object/]Component.Member, got " + spec);
-        string member = spec.Substring(dot + 1), path = spec.Substring(0, dot);
-        int slash = path.IndexOf('/');
-        string objectName = slash >= 0 ? path.Substring(0, slash) : null, typeName = path.Substring(slash + 1);
-        Type type = SceneBuilder.GameType(typeName)
-            ?? typeof(GameObject).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
-        if (type == null || !typeof(Component).IsAssignableFrom(type)) throw new HostError("no component type " + typeName);
-        Component c = objectName != null ? FindObject(objectName).GetComponent(type)
-            : SceneBuilder.All().Select(go => go.GetComponent(type)).FirstOrDefault(x => x != null);
-        if (c == null) throw new HostError("no " + typeName + (objectName != null ? " on " + objectName : " in the scene"));
-        return (c, member);
+        int slash = spec.IndexOf('/');
+        string objectName = slash >= 0 ? spec.Substring(0, slash) : null;
+        string[] parts = spec.Substring(slash + 1).Split('.');
+        if (parts.Length < 2 || parts.Any(p => p.Length == 0)) throw new HostError("expected [Object/]Component.Member, got " + spec);
+        // The longest leading name that is a component type: a type's namespace holds dots too.
+        for (int k = parts.Length - 1; k > 0; k--)
+        {
+            string typeName = string.Join(".", parts.Take(k));
+            Type type = SceneBuilder.GameType(typeName)
+                ?? typeof(GameObject).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
+            if (type == null || !typeof(Component).IsAssignableFrom(type)) continue;
+            Component c = objectName != null ? FindObject(objectName).GetComponent(type)
+                : SceneBuilder.All().Select(go => go.GetComponent(type)).FirstOrDefault(x => x != null);
+            if (c == null) throw new HostError("no " + typeName + (objectName != null ? " on " + objectName : " in the scene"));
+            object target = c;
+            foreach (string field in parts.Skip(k).Take(parts.Length - k - 1))
+                target = target.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance)?.GetValue(target)
+                    ?? throw new HostError("no field " + field + " set on " + target.GetType().Name);
+            return (target, parts[parts.Length - 1]);
+        }
+        throw new HostError("no component type " + string.Join(".", parts.Take(parts.Length - 1)));
     }
 
     static GameObject FindObject(string name) => SceneBuilder.Find(name) ?? throw new HostError("no object " + name);
