@@ -476,6 +476,12 @@ public class GameState : MonoBehaviour
 	{
 		currentAdType = (adType)_type;
 
+		// Asking for the Save Me video closes the offer, so its timer cannot end the run while the ad loads or plays.
+		if(currentAdType == adType.SaveMe)
+		{
+			gameUI.UISaveMe.GetComponent<UIDialogue>().Close();
+		}
+
 		gameUI.UIVideoAd.GetComponent<UIVideoAd>().ShowAd(currentAdType);
 
 		if(rewardedPlacement.IsReady())

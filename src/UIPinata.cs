@@ -24,6 +24,7 @@ public class UIPinata : MonoBehaviour
         GameState.Instance.previousAdValue = GameState.Instance.currentAdValue;
         GameState.Instance.coinsCount += GameState.Instance.previousAdValue;
         GameState.Instance.GenerateNewAdValue();
+        GameState.Instance.gameUI.UICurrency.GetComponent<UICurrency>().Refresh();
 
         coinValueText.text = "+"+GameState.Instance.previousAdValue;
         infoText.text = "You have received " + GameState.Instance.previousAdValue + " coins!";

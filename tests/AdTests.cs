@@ -101,18 +101,20 @@ public class AdTests : GameTest
     }
 
     [Fact]
-    public void WithNoAdIn12SecondsASaveMeRequestEndsInGameOver()
+    public void WithNoAdIn12SecondsASaveMeRequestEndsTheRunOnce()
     {
         game.rewardedPlacement.Ready = false;
-        Get<UISaveMe>().duration = 30;
-        RunEndTests.Crash(500);
+        game.vendingTutorialComplete = true;
+        RunEndTests.Crash();
         game.ShowAd((int)adType.SaveMe);
         Frames(710);
         Assert.True(videoAd.UIConnecting.activeSelf);
         Assert.Equal(gameState.Game, GameState.currentGameState);
-        Frames(20);
-        Assert.False(videoAd.gameObject.activeSelf);
+        Frames(60);
+        Assert.False(videoAd.gameObject.activeSelf || game.gameUI.UISaveMe.activeSelf);
         Assert.Equal(gameState.GameOver, GameState.currentGameState);
+        Assert.Equal(1, game.noHighscoreGameplayRuns);
+        Assert.True(Find("buttonPlay").activeSelf && Find("buttonMainMenu").activeSelf);
     }
 
     [Fact]
@@ -135,13 +137,18 @@ public class AdTests : GameTest
     [InlineData(adType.DoubleUp, true, gameState.GameOver)]
     public void AFailedAdShowsNoAdsAndItsOkMovesOn(adType type, bool pinata, gameState after)
     {
+        game.rewardedPlacement.Ready = false;
+        game.vendingTutorialComplete = true;
         RunEndTests.Crash(0, pinata);
         if (type == adType.DoubleUp) Get<UISaveMe>().ButtonClose();
         game.ShowAd((int)type);
         game.rewardedPlacement.OnFinished(false);
         Assert.True(videoAd.UINoAd.activeSelf);
         videoAd.ButtonNoAdsOk();
-        Assert.False(videoAd.gameObject.activeSelf);
+        Frames(240);
+        Assert.False(videoAd.gameObject.activeSelf || game.gameUI.UISaveMe.activeSelf);
         Assert.Equal(after, GameState.currentGameState);
+        // The run ends once: one pinata paid, or one game over counted.
+        Assert.Equal((pinata ? 1 : 0, after == gameState.GameOver ? 1 : 0), (game.pinataCount, game.noHighscoreGameplayRuns));
     }
 }

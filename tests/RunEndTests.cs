@@ -144,6 +144,7 @@ public class RunEndTests : GameTest
         {
             Crash(0, true);
             Assert.True(Get<UIPinata>().GetComponent<UIDialogue>().dialogue.activeInHierarchy);
+            Assert.Equal(game.coinsCount.ToString(), Get<UICurrency>().coinsText.text);
             Get<UIPinata>().ButtonClose();
             Get<UIGameOver>().MainMenuButton();
         }
