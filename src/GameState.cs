@@ -167,9 +167,6 @@ public class GameState : MonoBehaviour
 			performanceBoostTimer -= Time.unscaledDeltaTime;
 		}
 
-		rewardedPlacement.Tick();
-		interstitialsPlacement.Tick();
-
 		FinishDueTrainings();
 	}
 

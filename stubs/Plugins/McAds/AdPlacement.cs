@@ -19,7 +19,6 @@ namespace Mc.Ads
 		public Action<bool> OnFinished;
 
 		bool showing;
-		int shownFrame;
 
 		public AdPlacement(string name)
 		{
@@ -42,22 +41,41 @@ namespace Mc.Ads
 				return;
 
 			showing = true;
-			shownFrame = Time.frameCount;
 			Debug.Log("Ad " + name + " showing");
+			// The ad plays on an object of its own, as the SDK's player does.
+			new GameObject("Ad " + name).AddComponent<Player>().Play(this);
 		}
 
-		/// <summary>
-		/// Called once a frame; finishes an ad shown in an earlier frame.
-		/// </summary>
-		public void Tick()
+		void Finish()
 		{
-			if (!showing || Time.frameCount <= shownFrame)
-				return;
-
 			showing = false;
 			Debug.Log("Ad " + name + " finished");
 			if (OnFinished != null)
 				OnFinished(true);
+		}
+
+		/// <summary>
+		/// Finishes the ad in a frame after the one it was shown in.
+		/// </summary>
+		class Player : MonoBehaviour
+		{
+			AdPlacement placement;
+			int shownFrame;
+
+			public void Play(AdPlacement placement)
+			{
+				this.placement = placement;
+				shownFrame = Time.frameCount;
+			}
+
+			void Update()
+			{
+				if (Time.frameCount <= shownFrame)
+					return;
+
+				Destroy(gameObject);
+				placement.Finish();
+			}
 		}
 	}
 }
