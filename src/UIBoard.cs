@@ -550,7 +550,7 @@ public class UIBoard : MonoBehaviour
             buttonStartAcceleration.SetActive(false);
             buttonStartAccelerationFree.SetActive(false);
 
-            // If the timer has run out, nothing here ends the training; the buttons keep the state
+            // If the timer has run out, GameState ends the training; the buttons keep the state
             // from the last frame.
             TimeSpan timeLeft = board.trainingTime - DateTime.UtcNow;
             if (timeLeft.TotalSeconds > 0)

@@ -13,7 +13,7 @@ public class UIPinata : MonoBehaviour
     {
         GameState.Instance.pinataCount++;
 
-        // The first spawn, or a count of 0, comes back after 3 minutes, later ones after 60.
+        // The first spawn comes back after 3 minutes, later ones after 60.
         int minNextSpawn = GameState.Instance.pinataCount <= 1 ? 3 : 60;
 
         GameState.Instance.pinataTime = System.DateTime.UtcNow.AddMinutes(minNextSpawn);
