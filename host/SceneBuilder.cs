@@ -126,8 +126,11 @@ public static class SceneBuilder
         UIGameOver over = screens["UIGameOver"].GetComponent<UIGameOver>();
         over.buttons = new[] { "buttonPlay", "buttonMainMenu", "buttonSpinNow", "buttonTrainNow", "buttonViewVideo", "performanceBoostButton" }
             .Select(n => (GameObject)Field(over, n) ?? Child(over.gameObject, n)).ToArray();
-        over.vendingTutorial = new[] { Child(over.gameObject, "vendingTutorialOverlay"), Child(over.gameObject, "vendingTutorialArrow") };
-        ((GameObject)Field(over, "vendingTutorialText")).SetActive(false);
+        GameObject overlay = Child(over.gameObject, "vendingTutorialOverlay");
+        over.vendingTutorial = new[] { overlay, Child(over.gameObject, "vendingTutorialArrow") };
+        // The tutorial's text sits on its overlay, so it hides with it; it starts hidden until it pops in.
+        over.vendingTutorialText = Child(overlay, "vendingTutorialText");
+        over.vendingTutorialText.SetActive(false);
 
         // The banner text GameUI fills sits in UINotification's sliding panel.
         GameObject banner = (GameObject)Field(screens["UINotification"].GetComponent<UINotification>(), "notification");
@@ -259,7 +262,8 @@ public static class SceneBuilder
             if (screens.TryGetValue(name, out GameObject screen)) return screen;
             GameObject go = Child(owner, name);
             if (name == "background") Add(go, typeof(Image));
-            // Dialogues start hidden, and so do the skip-training buttons until a training offers one.
+            // Dialogues start hidden, and so do the skip-training buttons until a training offers one:
+            // the screens never set them for a level-0 training, such as one still running at a restart.
             if (DialogueObjects.Contains(name)) Add(go, typeof(UIDialogue));
             if (DialogueObjects.Contains(name) || name.StartsWith("buttonFinish")) go.SetActive(false);
             return go;

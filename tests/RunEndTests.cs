@@ -98,6 +98,8 @@ public class RunEndTests : GameTest
         UIGameOver over = Get<UIGameOver>();
         Assert.True(over.vendingTutorial[0].activeSelf);
         Assert.False(game.gameUI.UIDeck.activeSelf || game.gameUI.UICurrency.activeSelf || game.gameUI.UIRateUs.activeSelf);
+        Frames(60);
+        Assert.True(over.vendingTutorialText.activeInHierarchy);
 
         over.ButtonVending();
         game.freeSpinTime = DateTime.UtcNow.AddHours(1);
@@ -108,7 +110,7 @@ public class RunEndTests : GameTest
             Crash(50);
         }
         Assert.True(game.gameUI.UIRateUs.activeSelf);
-        Assert.False(over.vendingTutorial[0].activeSelf);
+        Assert.False(over.vendingTutorial[0].activeSelf || over.vendingTutorialText.activeInHierarchy);
         Assert.Equal("Get prizes!", over.buttonSpinNowText.text);
         Assert.Equal((100 - (int)game.coinsCount) + " Coins for Next Vending", over.vendingText.text);
         Frames(60);
