@@ -96,7 +96,6 @@ namespace UnityEngine
         }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             AnimationClip found = controller == null ? null : controller.animationClips.FirstOrDefault(c => c != null && c.name == stateName);
@@ -106,25 +105,14 @@ namespace UnityEngine
         }
 
         public void SetLayerWeight(int layerIndex, float weight) { layerWeights[layerIndex] = weight; }
-        public float GetLayerWeight(int layerIndex) { return layerWeights.TryGetValue(layerIndex, out float w) ? w : (layerIndex == 0 ? 1f : 0f); }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
         public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
     }
 
     public class AudioClip : Object
     {
-        public float length;
         public AudioClip() { }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
-        }
     }
 
     // Keeps its state and plays nothing.
@@ -133,9 +121,7 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         public bool isPlaying { get; private set; }
 
         internal override void EngineEnable() { if (playOnAwake && clip != null) isPlaying = true; }
@@ -143,29 +129,17 @@ namespace UnityEngine
 
         public void Play() { if (isActiveAndEnabled) isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
     }
 
     public sealed class Rigidbody : Component
     {
         public bool isKinematic;
-        public bool useGravity = true;
-        public Vector3 velocity;
-        public Vector3 angularVelocity;
     }
 
-    public class Collider : Component
-    {
-        public bool enabled = true;
-        public bool isTrigger;
-    }
-    public sealed class BoxCollider : Collider { public Vector3 center; public Vector3 size = Vector3.one; }
-    public sealed class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
-    public sealed class CapsuleCollider : Collider { public Vector3 center; public float radius = 0.5f; public float height = 2f; }
+    public class Collider : Component { }
+    public sealed class BoxCollider : Collider { }
+    public sealed class SphereCollider : Collider { }
+    public sealed class CapsuleCollider : Collider { }
 
     public class Collision
     {
@@ -184,34 +158,22 @@ namespace UnityEngine
         public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
-    public sealed class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
-
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly HashSet<string> keywords = new HashSet<string>();
 
-        public Shader shader;
         public Color color = Color.white;
         public Vector2 mainTextureOffset;
 
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source)
         {
-            name = source.name; shader = source.shader; color = source.color; mainTextureOffset = source.mainTextureOffset;
+            name = source.name; color = source.color; mainTextureOffset = source.mainTextureOffset;
             foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
-            keywords.UnionWith(source.keywords);
         }
 
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
-        public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
     }
 
     // material / materials give this renderer's own copies of the shared materials, as in Unity.
@@ -219,8 +181,6 @@ namespace UnityEngine
     {
         Material[] shared = new Material[0];
         bool instanced;
-
-        public bool enabled = true;
 
         public Material sharedMaterial
         {
@@ -251,28 +211,14 @@ namespace UnityEngine
         }
     }
     public sealed class MeshRenderer : Renderer { }
-    public sealed class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
+    public sealed class SkinnedMeshRenderer : Renderer { }
 
     public sealed class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
-    public sealed class Camera : Behaviour
-    {
-        public float fieldOfView = 60f;
-        public static Camera main
-        {
-            get
-            {
-                foreach (Behaviour b in Engine.behaviours)
-                    if (b is Camera c && c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera")) return c;
-                return null;
-            }
-        }
-    }
+    public sealed class Camera : Behaviour { }
 
     public class Sprite : Object
     {
@@ -317,37 +263,13 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute
-    {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TextAreaAttribute : Attribute
-    {
-        public TextAreaAttribute() { }
-        public TextAreaAttribute(int minLines, int maxLines) { }
-    }
 }
 
 namespace UnityEngine.SceneManagement
 {
     using UnityEngine.Events;
 
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public struct Scene
     {

@@ -37,14 +37,7 @@ namespace UnityEngine
         // Instantiate: only prefabs obtained from Resources can be copied; their builder makes the copy.
         public static Object Instantiate(Object original) { return Clone(original, null, false, false, Vector3.zero, Quaternion.identity); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, false, true, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, true, true, position, rotation); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, false, Vector3.zero, Quaternion.identity); }
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 
         static Object Clone(Object original, Transform parent, bool worldStays, bool place, Vector3 position, Quaternion rotation)
         {
@@ -95,7 +88,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] components)
         {
@@ -149,7 +141,6 @@ namespace UnityEngine
         public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return null;
@@ -163,9 +154,7 @@ namespace UnityEngine
             return null;
         }
         public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             List<Component> list = new List<Component>();
@@ -180,19 +169,6 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren(typeof(T), false).Cast<T>().ToArray(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = _transform; t != null; t = t.parentValue)
-            {
-                Component c = t.gameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         // Calls methodName (private too) on every component of this object that has it.
         public void SendMessage(string methodName, object value = null)
@@ -213,22 +189,10 @@ namespace UnityEngine
         public GameObject gameObject { get { return _gameObject; } internal set { _gameObject = value; } }
         public Transform transform { get { return _gameObject.transform; } }
         public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
-        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
-        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
-        public Component GetComponentInChildren(Type type, bool includeInactive) { return _gameObject.GetComponentInChildren(type, includeInactive); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-        public bool CompareTag(string tag) { return _gameObject.CompareTag(tag); }
-        public void SendMessage(string methodName, object value = null) { _gameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -274,18 +238,6 @@ namespace UnityEngine
         {
             if (routine != null && ReferenceEquals(routine.owner, this)) routine.Stop();
         }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in Engine.coroutines.ToArray())
-                if (ReferenceEquals(co.owner, this) && co.routine == routine) co.Stop();
-        }
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in Engine.coroutines.ToArray())
-                if (ReferenceEquals(co.owner, this)) co.Stop();
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -297,7 +249,6 @@ namespace UnityEngine
         internal bool done;
         internal int lastStepFrame;
         internal double waitUntil = double.NegativeInfinity;
-        internal bool waitRealtime;
         internal Coroutine waitingOn;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; }
@@ -313,12 +264,6 @@ namespace UnityEngine
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
     }
 
     // The Unity player's side: the frame loop, input from the host, the scene's roots.
@@ -381,8 +326,7 @@ namespace UnityEngine
                     if (!co.waitingOn.done) continue;
                     co.waitingOn = null;
                 }
-                double now = co.waitRealtime ? Time.unscaledTimeD : Time.timeD;
-                if (now + 1e-6 < co.waitUntil) continue;
+                if (Time.timeD + 1e-6 < co.waitUntil) continue;
                 Step(co);
             }
 
@@ -412,7 +356,6 @@ namespace UnityEngine
         {
             co.lastStepFrame = Time.frameCount;
             co.waitUntil = double.NegativeInfinity;
-            co.waitRealtime = false;
             bool more;
             try { more = co.routine.MoveNext(); }
             catch (Exception ex) { Debug.LogException(ex); more = false; }
@@ -420,7 +363,6 @@ namespace UnityEngine
             if (!more) { co.Stop(); return; }
             object y = co.routine.Current;
             if (y is WaitForSeconds w) co.waitUntil = Time.timeD + w.seconds;
-            else if (y is WaitForSecondsRealtime wr) { co.waitRealtime = true; co.waitUntil = Time.unscaledTimeD + wr.seconds; }
             else if (y is Coroutine c) co.waitingOn = c;
             else if (y is IEnumerator e)
             {
