@@ -28,11 +28,6 @@ namespace SA.Android.GMS.Games
 
 		List<string> unlockedIds = new List<string>();
 
-		public IReadOnlyList<string> UnlockedIds
-		{
-			get { return unlockedIds; }
-		}
-
 		public void Unlock(string achievementId)
 		{
 			if (unlockedIds.Contains(achievementId))

@@ -38,10 +38,5 @@ namespace SA.Foundation.Templates
 		{
 			get { return Error == null; }
 		}
-
-		public bool IsFailed
-		{
-			get { return Error != null; }
-		}
 	}
 }
