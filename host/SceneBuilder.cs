@@ -221,7 +221,7 @@ public static class SceneBuilder
         }
     }
 
-    /// <summary>Sets each unset public or [SerializeField] reference field of a game script.</summary>
+    /// <summary>Sets each unset public reference field of a game script.</summary>
     static void Wire(Component c)
     {
         wired.Add(c);
@@ -232,8 +232,8 @@ public static class SceneBuilder
     static IEnumerable<FieldInfo> Fields(Type t)
     {
         for (; t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-                if (!f.IsInitOnly && f.GetCustomAttribute<NonSerializedAttribute>() == null && (f.IsPublic || f.GetCustomAttributes().Any(a => a.GetType().Name == "SerializeField")))
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                if (!f.IsInitOnly && f.GetCustomAttribute<NonSerializedAttribute>() == null)
                     yield return f;
     }
 

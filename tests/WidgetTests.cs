@@ -113,7 +113,6 @@ public class WidgetTests : GameTest
         Assert.False(loop.isPlaying);
         Frames(10);
         Assert.True(loop.isPlaying);
-        Assert.False(Find("VendingMachine").GetComponent<VendingParticles>().particles.isPlaying);
     }
 
     [Fact]

@@ -121,10 +121,9 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool playOnAwake = true;
         public bool isPlaying { get; private set; }
 
-        internal override void EngineEnable() { if (playOnAwake && clip != null) isPlaying = true; }
+        internal override void EngineEnable() { if (clip != null) isPlaying = true; }
         internal override void EngineDisable() { isPlaying = false; }
 
         public void Play() { if (isActiveAndEnabled) isPlaying = true; }
@@ -213,10 +212,7 @@ namespace UnityEngine
     public sealed class MeshRenderer : Renderer { }
     public sealed class SkinnedMeshRenderer : Renderer { }
 
-    public sealed class ParticleSystem : Component
-    {
-        public bool isPlaying { get; private set; }
-    }
+    public sealed class ParticleSystem : Component { }
 
     public sealed class Camera : Behaviour { }
 
@@ -260,9 +256,6 @@ namespace UnityEngine
         public readonly string header;
         public HeaderAttribute(string header) { this.header = header; }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 }
 
 namespace UnityEngine.SceneManagement
