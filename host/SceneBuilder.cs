@@ -233,7 +233,7 @@ public static class SceneBuilder
     {
         for (; t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-                if (!f.IsInitOnly && f.GetCustomAttribute<NonSerializedAttribute>() == null)
+                if (!f.IsInitOnly)
                     yield return f;
     }
 
