@@ -238,6 +238,11 @@ namespace UnityEngine
         {
             if (routine != null && ReferenceEquals(routine.owner, this)) routine.Stop();
         }
+
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine co in Engine.coroutines.ToArray()) if (ReferenceEquals(co.owner, this)) co.Stop();
+        }
     }
 
     public class YieldInstruction { }
@@ -310,7 +315,8 @@ namespace UnityEngine
                 if (r is IEnumerator e && b.isOn) mb.StartCoroutine(e);
             }
 
-            foreach (Behaviour b in behaviours.ToArray())
+            // A behaviour enabled during this pass has its first Update in the next frame.
+            foreach (Behaviour b in behaviours.Where(b => b.isOn).ToArray())
             {
                 if (b.destroyed || !b.isOn || !b.started || !(b is MonoBehaviour)) continue;
                 MethodInfo m = FindMessage(b.GetType(), "Update", false);
