@@ -8,7 +8,7 @@ public class ButtonSquash : MonoBehaviour
     
     public Vector3 startingScale = Vector3.one;
     RectTransform rect;
-    public float duration = 0.5f;   // How long the squash animation takes
+    public float duration = 0.2f;   // How long the squash animation takes
     public float amplitude = 0.2f;  // How significant this squash animation is
     public float frequency = 2f;    // How much the item squashes/stretches
     bool animationRunning = false;
@@ -88,9 +88,6 @@ public class ButtonSquash : MonoBehaviour
         // Uses unscaled time, so the squash still plays while Time.timeScale is 0.
         float startTime = Time.unscaledTime;
 
-        // Duration for fast fade out
-        duration = 0.2f;
-
         float t;
         while (Time.unscaledTime - startTime < duration)
         {
@@ -112,7 +109,7 @@ public class ButtonSquash : MonoBehaviour
         // Stop any unsquishing
         if (coroutine != null)
         {
-            // Releasing before 0.2 s cuts the grow short. The scale below is reset even if no
+            // Releasing before duration cuts the grow short. The scale below is reset even if no
             // squash ran.
             StopCoroutine(coroutine);
             animationRunning = false;

@@ -65,8 +65,8 @@ public class GameBoard : MonoBehaviour
 
 		// The board prefab is only a source for its mesh and material, as on the menu previews.
 		GameObject boardModel = Instantiate(Resources.Load(GameState.prefabsPath + boardData.prefab_name), Vector3.zero, Quaternion.identity) as GameObject;
-		rider.GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh = boardModel.GetComponent<MeshFilter>().mesh;
-		rider.GetComponent<GameCharacter>().board.GetComponent<MeshRenderer>().material = boardModel.GetComponent<MeshRenderer>().material;
+		rider.GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh = boardModel.GetComponent<MeshFilter>().sharedMesh;
+		rider.GetComponent<GameCharacter>().board.GetComponent<MeshRenderer>().material = boardModel.GetComponent<MeshRenderer>().sharedMaterial;
 		DestroyImmediate(boardModel);
 
 		Animator anim = rider.transform.GetComponentInChildren<Animator>();

@@ -424,12 +424,12 @@ public class UIBoard : MonoBehaviour
 
     private void Update()
     {
-        // The Android back key always goes to the main menu, not to previousGameState.
+        // The Android back key goes back to previousGameState.
         if (Application.platform == RuntimePlatform.Android)
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                GameState.Instance.gameUI.ChangeState(gameState.MainMenu);
+                GameState.Instance.gameUI.ChangeState(previousGameState);
             }
         }
 
@@ -590,6 +590,11 @@ public class UIBoard : MonoBehaviour
                             heightGemCostText.text = costFinish.ToString();
                         }
                     }
+                    else
+                    {
+                        buttonFinishHeightAd.SetActive(false);
+                        buttonFinishHeightGems.SetActive(false);
+                    }
                     buttonFinishAccelerationAd.SetActive(false);
                     buttonFinishAccelerationGems.SetActive(false);
                     accelerationUpgradeSlot.enabled = false;
@@ -613,6 +618,11 @@ public class UIBoard : MonoBehaviour
                             buttonFinishAccelerationAd.SetActive(false);
                             accelerationGemCostText.text = costFinish.ToString();
                         }
+                    }
+                    else
+                    {
+                        buttonFinishAccelerationAd.SetActive(false);
+                        buttonFinishAccelerationGems.SetActive(false);
                     }
                     buttonFinishHeightAd.SetActive(false);
                     buttonFinishHeightGems.SetActive(false);

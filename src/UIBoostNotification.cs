@@ -18,8 +18,8 @@ public class UIBoostNotification : MonoBehaviour
         if (timeRemaining.TotalSeconds > 0)
         {
             infoText.text = "Performance boosted!\n+1 to ALL stats for the next";
-            // The minutes part runs only to 59, so 3700 s shows as "01m 40s".
-            boostTimerText.text = string.Format("{0:D2}m {1:D2}s", timeRemaining.Minutes, timeRemaining.Seconds);
+            // Whole minutes, so 3700 s shows as "61m 40s".
+            boostTimerText.text = string.Format("{0:D2}m {1:D2}s", (int)timeRemaining.TotalMinutes, timeRemaining.Seconds);
         }
         else
         {

@@ -184,7 +184,7 @@ public class UICharacter : MonoBehaviour
 		{
 			if (Input.GetKeyDown(KeyCode.Escape))
 			{
-				GameState.Instance.gameUI.ChangeState(gameState.MainMenu);
+				GameState.Instance.gameUI.ChangeState(previousGameState);
             }
         } 
 		if (Input.GetMouseButtonDown(0))
@@ -308,8 +308,8 @@ public class UICharacter : MonoBehaviour
 				shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = false;
 				shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = false;
 			}
-			shopItems[ i ].GetComponent<ShopButton>().itemModelHolder.transform.GetChild( 0 ).GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh = board.GetComponent<MeshFilter>().mesh;
-			shopItems[ i ].GetComponent<ShopButton>().itemModelHolder.transform.GetChild( 0 ).GetComponent<GameCharacter>().board.GetComponent<MeshRenderer>().material = board.GetComponent<MeshRenderer>().material;
+			shopItems[ i ].GetComponent<ShopButton>().itemModelHolder.transform.GetChild( 0 ).GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh = board.GetComponent<MeshFilter>().sharedMesh;
+			shopItems[ i ].GetComponent<ShopButton>().itemModelHolder.transform.GetChild( 0 ).GetComponent<GameCharacter>().board.GetComponent<MeshRenderer>().material = board.GetComponent<MeshRenderer>().sharedMaterial;
 			Animator anim = shopItems[ i ].GetComponent<ShopButton>().itemModelHolder.transform.GetChild( 0 ).transform.GetComponentInChildren<Animator>();
 			anim.SetLayerWeight( GameState.Instance.data.GetCharacterAnimLayer( GameState.Instance.data.GetCharacter( shopItems[ i ].GetComponent<ShopButton>().iap_id ).id ), 1.0f );
 		}
@@ -521,6 +521,11 @@ public class UICharacter : MonoBehaviour
 							techniqueGemCostText.text = buttonCost.ToString();
 						}
 					}
+					else
+					{
+						buttonFinishTechniqueAd.SetActive(false);
+						buttonFinishTechniqueGems.SetActive(false);
+					}
 					buttonFinishCoincentrationAd.SetActive(false);
 					buttonFinishCoincentrationGems.SetActive(false);
 					coincentrationUpgradeSlot.enabled = false;
@@ -544,6 +549,11 @@ public class UICharacter : MonoBehaviour
 							buttonFinishCoincentrationAd.SetActive(false);
 							coincentrationGemCostText.text = buttonCost.ToString();
 						}
+					}
+					else
+					{
+						buttonFinishCoincentrationAd.SetActive(false);
+						buttonFinishCoincentrationGems.SetActive(false);
 					}
 					buttonFinishTechniqueAd.SetActive(false);
 					buttonFinishTechniqueGems.SetActive(false);

@@ -78,8 +78,7 @@ public class UIMap : MonoBehaviour
         }
         else if (GameState.previousGameState == gameState.Board)
         {
-            // The guard reads UICharacter's previous state while the value is taken from UIBoard.
-            if (GameState.Instance.gameUI.UICharacter.GetComponent<UICharacter>().previousGameState != gameState.Map)
+            if (GameState.Instance.gameUI.UIBoard.GetComponent<UIBoard>().previousGameState != gameState.Map)
             {
                 previousGameState = GameState.Instance.gameUI.UIBoard.GetComponent<UIBoard>().previousGameState;
             }
@@ -165,6 +164,7 @@ public class UIMap : MonoBehaviour
             shopItems[i].GetComponent<ShopButton>().flipsText.text = "Most Flips: <color=#FFCB00>" + location.flips.ToString();
             shopItems[i].GetComponent<ShopButton>().vertText.text = "Highest Vert: <color=#FFCB00>" + location.highestVert.ToString("F1") + "m";
         }
+        countText.text = (GameState.Instance.data.locations.Count - GameState.Instance.data.GetLockedLocationCount()).ToString() + "/" + GameState.Instance.data.locations.Count.ToString();
     }
 
     /// <summary>
@@ -300,7 +300,7 @@ public class UIMap : MonoBehaviour
     {
         if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
         {
-            GameState.Instance.gameUI.ChangeState(gameState.MainMenu);
+            GameState.Instance.gameUI.ChangeState(previousGameState);
         }
 
         if (Input.GetMouseButtonDown(0))

@@ -18,6 +18,7 @@ public class UINotification : MonoBehaviour
         // Resets to the hidden spot first so a repeated Show restarts from off-screen.
         notification.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 100);
         gameObject.SetActive(true);
+        StopAllCoroutines();
         StartCoroutine(SlideIn());
     }
 

@@ -215,7 +215,7 @@ public class UITrick : MonoBehaviour
         if (Application.platform == RuntimePlatform.Android)
         {
             // On Android the back key closes the help dialogue first if it is open. Otherwise it
-            // returns to the main menu.
+            // returns to previousGameState.
             if (Input.GetKeyDown(KeyCode.Escape))
             {
                 if (GameState.Instance.gameUI.UIHelpPoints.activeSelf == true)
@@ -224,7 +224,7 @@ public class UITrick : MonoBehaviour
                 }
                 else
                 {
-                    GameState.Instance.gameUI.ChangeState(gameState.MainMenu);
+                    GameState.Instance.gameUI.ChangeState(previousGameState);
                 }
             }
         }
