@@ -262,10 +262,12 @@ public static class SceneBuilder
             if (screens.TryGetValue(name, out GameObject screen)) return screen;
             GameObject go = Child(owner, name);
             if (name == "background") Add(go, typeof(Image));
-            // Dialogues start hidden, and so do the skip-training buttons until a training offers one:
-            // the screens never set them for a level-0 training, such as one still running at a restart.
-            if (DialogueObjects.Contains(name)) Add(go, typeof(UIDialogue));
-            if (DialogueObjects.Contains(name) || name.StartsWith("buttonFinish")) go.SetActive(false);
+            // Dialogues start hidden.
+            if (DialogueObjects.Contains(name))
+            {
+                Add(go, typeof(UIDialogue));
+                go.SetActive(false);
+            }
             return go;
         }
         if (typeof(Transform).IsAssignableFrom(t)) return Child(owner, name).transform;
