@@ -468,7 +468,7 @@ namespace UnityEngine
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
                 if (b != null) behaviours.Remove(b);
-                foreach (Coroutine co in coroutines.ToArray()) if (ReferenceEquals(co.owner, c)) co.Stop();
+                (c as MonoBehaviour)?.StopAllCoroutines();
             }
             else obj.destroyed = true;
         }
