@@ -89,13 +89,13 @@ public class UIGameOver : MonoBehaviour
         flipsText.text = GameState.Instance.board.flipCount.ToString();
         streakText.text = GameState.Instance.board.longestStreak.ToString();
         // One bonus coin per full 300 points, e.g. a score of 1250 shows "+4".
-        coinsBonusText.text = "+" + Mathf.FloorToInt((int)GameState.Instance.board.score / 300f).ToString();
+        coinsBonusText.text = "+" + Mathf.FloorToInt(GameState.Instance.board.score / 300f).ToString();
         coinsText.text = "+" + GameState.Instance.board.pickups.ToString();
 
         int vendingCounter = 0;
         // Negative when the player is short; the shortfall is displayed as a positive number
         // below.
-        int costToNextVending = ((int)GameState.Instance.coinsCount) - GameState.Instance.GetSpinCost();
+        int costToNextVending = GameState.Instance.coinsCount - GameState.Instance.GetSpinCost();
         TimeSpan timeToNextFreeSpin = GameState.Instance.freeSpinTime - DateTime.UtcNow;
         // A spin counts as available when the coins cover the cost or the free spin time has
         // passed, whichever comes first.

@@ -134,7 +134,7 @@ public class UIPrizeDialogue : MonoBehaviour {
 				animator.SetLayerWeight(GameState.Instance.data.GetCharacterAnimLayer(GameState.Instance.data.GetCharacter(GameState.Instance.data.selectedCharacterId).id), 1);
 				// Animator speed 0 freezes the trick pose chosen by the "trick" parameter instead
 				// of playing it through.
-				animator.SetFloat("trick", (float)trick.mecanim_id); 
+				animator.SetFloat("trick", trick.mecanim_id); 
 				animator.speed = 0;
 				
 				foreach(Transform child in prefab.GetComponentsInChildren<Transform>(true)) {

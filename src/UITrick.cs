@@ -235,7 +235,7 @@ public class UITrick : MonoBehaviour
 
             // A drag only starts when the press is between 30% and 80% of the screen height, so
             // taps on the top and bottom UI do not scroll the carousel.
-            float ty = dragStart.y / (float)(Screen.height);
+            float ty = dragStart.y / Screen.height;
             if (ty > 0.3f && ty < 0.8f)
                 dragging = true;
         }

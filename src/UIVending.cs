@@ -462,7 +462,7 @@ public class UIVending : MonoBehaviour
         }
 
         Refresh();
-        UIPrize.GetComponent<UIPrizeDialogue>().Show((prizeType)prizeType, prizeId, isNew, _free);
+        UIPrize.GetComponent<UIPrizeDialogue>().Show(prizeType, prizeId, isNew, _free);
 
         SoundManager.Instance.PlayClipAtPoint(SoundManager.Instance.sfx_vendingMachine_prize, this.transform.position, 1f, 1f);
         if (GameState.Instance.soundOn)

@@ -190,7 +190,7 @@ public class UIVideoAd : MonoBehaviour
         {
             yield return new WaitForSeconds(0.1f);
 
-            connectingFill.fillAmount = 1.0f - Mathf.Clamp01((Time.unscaledTime - startTime) / (float)duration);
+            connectingFill.fillAmount = 1.0f - Mathf.Clamp01((Time.unscaledTime - startTime) / duration);
 
             // Stops waiting as soon as an ad is ready or already showing, and shows it only if not
             // yet showing.

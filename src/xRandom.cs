@@ -33,7 +33,7 @@ public class xRandom {
 		return (m_seed >> 16) & MASK_RANDOM_INT;
 	}
 
-	int getLastRandomInt() { return (int)((m_seed >> 16) & MASK_RANDOM_INT); }
+	int getLastRandomInt() { return (m_seed >> 16) & MASK_RANDOM_INT; }
 
 	int getRandomInt(int a, int b) {
 		// Bounds may come in either order; the result is rounded to the nearest int and includes
