@@ -823,8 +823,7 @@ public class UIBoard : MonoBehaviour
     private int GetUpgradeCost(int _level)
     {
         int[] prices = { 50, 100, 250, 500, 750, 1000, 1250, 1500, 1750, 2000 };
-        int res = prices[_level];
-        return res;
+        return prices[_level];
     }
 
     /// <summary>
@@ -834,8 +833,7 @@ public class UIBoard : MonoBehaviour
     private int GetUpgradeCooldown(int _level)
     {
         int[] cd = { 20, 120, 300, 1800, 3600, 7200, 14400, 28800, 43200, 86400 };
-        int res = cd[_level];
-        return res;
+        return cd[_level];
     }
 
     /// <summary>
@@ -845,7 +843,6 @@ public class UIBoard : MonoBehaviour
     private int GetSkipCost(int _level)
     {
         int[] cd = { 0, 1, 1, 3, 4, 4, 5, 5, 6, 6 };
-        int res = cd[_level];
-        return res;
+        return cd[_level];
     }
 }

@@ -86,25 +86,23 @@ public class UICharacter : MonoBehaviour
 			shopItems[ i ] = Instantiate( Resources.Load( GameState.prefabsPath + "CharacterButton", typeof( GameObject ) ), new Vector3( i * buttonSize.x, 0, 0 ), Quaternion.identity ) as GameObject;
 			shopItems[i].GetComponent<ShopButton>().iap_id = GameState.Instance.data.characters[ i ].iap_id;
 			shopItems[i].GetComponent<ShopButton>().itemImage.enabled = false;
+			if (GameState.Instance.data.characters[i].unlocked)
 			{
-				if (GameState.Instance.data.characters[i].unlocked)
+				if (GameState.Instance.data.characters[i].id == GameState.Instance.data.selectedCharacterId)
 				{
-					if (GameState.Instance.data.characters[i].id == GameState.Instance.data.selectedCharacterId)
-					{
-						shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = GameState.Instance.data.characters[i].unlocked;
-						shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = false;
-					}
-					else
-					{
-						shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = false;
-						shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = GameState.Instance.data.characters[i].unlocked;
-					}
+					shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = GameState.Instance.data.characters[i].unlocked;
+					shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = false;
 				}
 				else
 				{
 					shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = false;
-					shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = false;
+					shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = GameState.Instance.data.characters[i].unlocked;
 				}
+			}
+			else
+			{
+				shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = false;
+				shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = false;
 			}
 
 			shopItems[ i ].SetActive( true );
@@ -336,8 +334,7 @@ public class UICharacter : MonoBehaviour
 				// or when forced on enable, not every frame.
 				if ( previousItemIndex != selectedItemIndex || _force ) 
 				{
-					float sc3 = shopItems[i].GetComponent<RectTransform>().localScale.x;
-					sc = Mathf.Lerp( sc3, selectedScale, Time.unscaledDeltaTime * 10);
+					sc = Mathf.Lerp( shopItems[i].GetComponent<RectTransform>().localScale.x, selectedScale, Time.unscaledDeltaTime * 10);
 
 					String iap_id = shopItems[i].GetComponent<ShopButton>().iap_id;
 					Data.Character item = GameState.Instance.data.GetCharacter(iap_id);

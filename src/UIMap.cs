@@ -213,9 +213,7 @@ public class UIMap : MonoBehaviour
                             var rotA = Quaternion.Inverse(Quaternion.LookRotation(vDir, Vector3.up));
                             var rotB = Quaternion.LookRotation(vUp, Vector3.up);
 
-                            var rotC = rotB * rotA;
-
-                            targetRotation = rotC;
+                            targetRotation = rotB * rotA;
                         }
 
                         // Skipped on the very first selection, when UpdateItemsInfo has just set

@@ -171,7 +171,6 @@ public class UIPrizeDialogue : MonoBehaviour {
 				prizeTypeName = "coins";
 			}
 
-			{
 			string extraInfo = string.Empty;
 
 			// Only a repeat board, not a new one, can offer "Upgrade now", and only once it has at
@@ -198,7 +197,6 @@ public class UIPrizeDialogue : MonoBehaviour {
 			// have received new skateboard!".
 			prizeTypeText.text = "You have received " + (!_isNew?string.Empty:"new ") + prizeTypeName + "!";
 			exraInfoText.text = extraInfo;
-			}
 		}
 
 		background.GetComponent<UnityEngine.UI.Image>().color = bgcolor;
