@@ -741,7 +741,7 @@ public class UIBoard : MonoBehaviour
                 {
                     // Ad skips are paid by FinishUpgradeAdFinished once the ad finishes, so
                     // nothing changes here.
-                    GameState.Instance.ShowAd(5);
+                    GameState.Instance.ShowAd((int)adType.BoardTraining);
                 }
                 else if (GameState.Instance.goldCount >= cost)
                 {

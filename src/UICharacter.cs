@@ -648,7 +648,7 @@ public class UICharacter : MonoBehaviour
 			{
 				if (buttonCost < 3)
 				{
-					GameState.Instance.ShowAd(4);
+					GameState.Instance.ShowAd((int)adType.CharacterTraining);
 				}
 				else if (GameState.Instance.goldCount >= buttonCost)
 				{

@@ -32,7 +32,7 @@ public class UIMainMenu : MonoBehaviour
         // Zero is taken to mean available; for any other value the plugin is asked to resolve it,
         // and sign-in happens only if that succeeds.
         int availability = AN_GoogleApiAvailability.IsGooglePlayServicesAvailable();
-        if (availability == 0)
+        if (availability == AN_ConnectionResult.SUCCESS)
         {
             Debug.Log("Google Api avaliable");
             GameState.Instance.GoogleSignIn();

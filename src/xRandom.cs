@@ -23,7 +23,7 @@ public class xRandom {
 	/// sequence.
 	/// </summary>
 	public void setSeed(int a_seed) { m_seed = a_seed & MASK_RANDOM_INT; }
-	int getMaxRandomInt() { return 32767; }
+	int getMaxRandomInt() { return MAX_RANDOM_INT; }
 
 	public int getRandomInt() {
 		int a = 22695477;
