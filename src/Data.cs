@@ -229,12 +229,12 @@ public partial class Data
 		/// </summary>
 		public float GetScoreMultiplier()
 		{
-			float[] multiplayers = {1.0f, 1.2f, 1.4f, 1.6f, 1.8f, 2.0f, 2.2f, 2.3f, 2.4f, 2.6f, 
+			float[] multipliers = {1.0f, 1.2f, 1.4f, 1.6f, 1.8f, 2.0f, 2.2f, 2.3f, 2.4f, 2.6f, 
 				2.8f, 3.0f, 3.2f};
 
 			int selector = this.technique + ((GameState.Instance.performanceBoostTimer > 0.0f) ? 1 : 0);
 
-			return multiplayers[selector];
+			return multipliers[selector];
 		}
 	}
 

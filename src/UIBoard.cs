@@ -95,10 +95,10 @@ public class UIBoard : MonoBehaviour
     {
         // One button per board in data.boards, in list order; the icon name and the carousel index
         // both come from that order.
-        var activeBoards = GameState.Instance.data.boards.Count;
-        shopItems = new GameObject[activeBoards];
+        var boardCount = GameState.Instance.data.boards.Count;
+        shopItems = new GameObject[boardCount];
 
-        for (int i = 0; i < activeBoards; i++)
+        for (int i = 0; i < boardCount; i++)
         {
             shopItems[i] = Instantiate(Resources.Load(GameState.prefabsPath + "BoardButton"), new Vector3(i * buttonSize.x, 0, 0), Quaternion.identity) as GameObject;
             shopItems[i].GetComponent<ShopButton>().iap_id = GameState.Instance.data.boards[i].iap_id;
@@ -394,21 +394,21 @@ public class UIBoard : MonoBehaviour
 
                 for (int i = 0; i < shopItems.Length; i++)
                 {
-                    var testid = shopItems[i].GetComponent<ShopButton>().iap_id;
-                    var testboard = GameState.Instance.data.GetBoard(testid);
+                    var itemId = shopItems[i].GetComponent<ShopButton>().iap_id;
+                    var item = GameState.Instance.data.GetBoard(itemId);
 
-                    if (testboard.unlocked)
+                    if (item.unlocked)
                     {
 
-                        if (testboard.id == GameState.Instance.data.selectedBoardId)
+                        if (item.id == GameState.Instance.data.selectedBoardId)
                         {
-                            shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = testboard.unlocked;
+                            shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = item.unlocked;
                             shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = false;
                         }
                         else
                         {
                             shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = false;
-                            shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = testboard.unlocked;
+                            shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = item.unlocked;
                         }
 
                     }
@@ -832,8 +832,8 @@ public class UIBoard : MonoBehaviour
     /// </summary>
     private int GetUpgradeCooldown(int _level)
     {
-        int[] cd = { 20, 120, 300, 1800, 3600, 7200, 14400, 28800, 43200, 86400 };
-        return cd[_level];
+        int[] cooldowns = { 20, 120, 300, 1800, 3600, 7200, 14400, 28800, 43200, 86400 };
+        return cooldowns[_level];
     }
 
     /// <summary>
@@ -842,7 +842,7 @@ public class UIBoard : MonoBehaviour
     /// </summary>
     private int GetSkipCost(int _level)
     {
-        int[] cd = { 0, 1, 1, 3, 4, 4, 5, 5, 6, 6 };
-        return cd[_level];
+        int[] skipCosts = { 0, 1, 1, 3, 4, 4, 5, 5, 6, 6 };
+        return skipCosts[_level];
     }
 }

@@ -741,14 +741,14 @@ public class UICharacter : MonoBehaviour
 	/// </summary>
 	int GetUpgradeCost(int _level)
 	{
-		int[] rarityUpgradeValue = new int[] { 50, 100, 250, 500, 750, 1000, 1250, 1500, 1750, 2000 };
-		return rarityUpgradeValue[_level];
+		int[] prices = new int[] { 50, 100, 250, 500, 750, 1000, 1250, 1500, 1750, 2000 };
+		return prices[_level];
 	}
 
 	int GetUpgradeCooldown(int _level)
 	{
-		int[] rarityUpgradeValue = new int[] { 20, 120, 300, 1800, 3600, 7200, 14400, 28800, 43200, 86400 };
-		return rarityUpgradeValue[_level];
+		int[] cooldowns = new int[] { 20, 120, 300, 1800, 3600, 7200, 14400, 28800, 43200, 86400 };
+		return cooldowns[_level];
 	}
 
 	/// <summary>
@@ -757,8 +757,8 @@ public class UICharacter : MonoBehaviour
 	/// </summary>
 	int GetSkipCost(int _level)
 	{
-		int[] rarityUpgradeValue = new int[] { 0, 1, 1, 3, 4, 4, 5, 5, 6, 6 };
-		return rarityUpgradeValue[_level];
+		int[] skipCosts = new int[] { 0, 1, 1, 3, 4, 4, 5, 5, 6, 6 };
+		return skipCosts[_level];
 	}
 
 	public void ButtonBuy()

@@ -313,18 +313,18 @@ public class UITrick : MonoBehaviour
                     tarScale = Mathf.Lerp(shopItems[i].GetComponent<RectTransform>().localScale.x, selectedScale, Time.unscaledDeltaTime * 10f);
 
                     string iap_id = shopItems[i].GetComponent<ShopButton>().iap_id;
-                    Data.Trick trak = GameState.Instance.data.GetTrick(iap_id);
+                    Data.Trick trick = GameState.Instance.data.GetTrick(iap_id);
 
-                    itemNameText.text = trak.name;
-                    selectedTrickId = trak.id;
+                    itemNameText.text = trick.name;
+                    selectedTrickId = trick.id;
 
                     // The vending and toggle buttons are left as they are on the first selection
                     // after previousItemIndex is -1. Init sets them from selectedTrickId instead.
                     if (previousItemIndex >= 0)
                     {
-                        if (trak.id > 0)
+                        if (trick.id > 0)
                         {
-                            if (trak.unlocked == false)
+                            if (trick.unlocked == false)
                             {
                                 vendingButton.SetActive(true);
                                 toggleButton.SetActive(false);
@@ -344,9 +344,9 @@ public class UITrick : MonoBehaviour
 
                     previousItemIndex = selectedItemIndex;
 
-                    if (trak.unlocked)
+                    if (trick.unlocked)
                     {
-                        if (trak.activated)
+                        if (trick.activated)
                         {
                             shopItems[i].GetComponent<ShopButton>().checkEnabledImage.enabled = true;
                             shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = false;
@@ -363,10 +363,10 @@ public class UITrick : MonoBehaviour
                         shopItems[i].GetComponent<ShopButton>().checkDisabledImage.enabled = false;
                     }
 
-                    activateTrickToggle.SetOn(trak.activated);
-                    itemInfoText.text = trak.GetTypeString() + " Trick";
-                    difficultyText.text = "Difficulty: <color=#FFCB00>" + trak.GetDifficultyString();
-                    pointsText.text = "Points: <color=#FFCB00>" + trak.points;
+                    activateTrickToggle.SetOn(trick.activated);
+                    itemInfoText.text = trick.GetTypeString() + " Trick";
+                    difficultyText.text = "Difficulty: <color=#FFCB00>" + trick.GetDifficultyString();
+                    pointsText.text = "Points: <color=#FFCB00>" + trick.points;
                 }
 
                 shopItems[i].GetComponent<RectTransform>().localPosition = new Vector3(i * buttonSize.x + offsetX, 0, 0);
@@ -404,15 +404,15 @@ public class UITrick : MonoBehaviour
         // shopItems[selectedTrickId] throws if the selected id is negative or not less than the
         // number of tricks.
         string iap_id = shopItems[selectedTrickId].GetComponent<ShopButton>().iap_id;
-        Data.Trick trak = GameState.Instance.data.GetTrick(iap_id);
+        Data.Trick trick = GameState.Instance.data.GetTrick(iap_id);
 
         // Only the trick's activated flag changes here, so the count text and lock state stay as
         // they are.
-        trak.activated = !trak.activated;
+        trick.activated = !trick.activated;
 
-        activateTrickToggle.SetOn(trak.activated);
+        activateTrickToggle.SetOn(trick.activated);
 
-        if (trak.activated)
+        if (trick.activated)
         {
             SoundManager.Instance.PlayClipAtPoint(SoundManager.Instance.sfx_settingsSwitch_on, this.transform.position, pitchVariance.None, 1f);
             shopItems[selectedTrickId].GetComponent<ShopButton>().checkEnabledImage.enabled = true;
