@@ -6,7 +6,7 @@ using TMPro;
 public class UIStore : MonoBehaviour {
 	public UnityEngine.UI.ScrollRect	scrollbar;
 	/// <summary>
-	/// productType selects the scroll end: 1 scrolls to the top for coins, 0 to the bottom for
+	/// productType selects the scroll end: 0 scrolls to the top for coins, 1 to the bottom for
 	/// gems.
 	/// </summary>
 	public int							productType; // 0 - coins, 1 - gems
