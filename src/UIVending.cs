@@ -51,8 +51,7 @@ public class UIVending : MonoBehaviour
         {
             if (anim.runtimeAnimatorController.animationClips[i].name.Contains("EnterScene"))
             {
-                AnimationClip c = anim.runtimeAnimatorController.animationClips[i];
-                c.AddEvent(animEvent);
+                anim.runtimeAnimatorController.animationClips[i].AddEvent(animEvent);
                 break;
             }
         }
