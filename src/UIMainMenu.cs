@@ -29,7 +29,7 @@ public class UIMainMenu : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Zero is taken to mean available; for any other value the plugin is asked to resolve it,
+        // SUCCESS means available; for any other value the plugin is asked to resolve it,
         // and sign-in happens only if that succeeds.
         int availability = AN_GoogleApiAvailability.IsGooglePlayServicesAvailable();
         if (availability == AN_ConnectionResult.SUCCESS)
